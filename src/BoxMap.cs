@@ -513,7 +513,7 @@ public class BoxMap : MonoBehaviour
 
     public int setForward()
     {
-        GameObject character = characterlist[0] as GameObject; 
+        GameObject character = characterlist.Count > 0 ? characterlist[0] as GameObject : null;
         if(character == null)
         {
             return 0;
@@ -557,7 +557,7 @@ public class BoxMap : MonoBehaviour
 
     public int setTurn()
     {
-        GameObject character = characterlist[0] as GameObject;
+        GameObject character = characterlist.Count > 0 ? characterlist[0] as GameObject : null;
         if (character == null)
         {
             return 0;
