@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 
 /// <summary>
 /// The movement base of what moves on the map. Update runs move_function every frame: move_dest
