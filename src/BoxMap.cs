@@ -80,6 +80,10 @@ public class BoxMap : MonoBehaviour
             }
             node = node.Next;
         }
+        if (node == null)
+        {
+            return;
+        }
 
         GameObject next_box = node.Value as GameObject;
         Vector3 next_pos = next_box.transform.localPosition;

@@ -147,6 +147,11 @@ public class BoxMapTests
         Vector3 after = map.transform.localPosition;
         Assert.InRange(after.x, -box_pos.x, before.x - 1);
         Assert.InRange(after.y, -box_pos.y - 3, before.y - 1);
+
+        // Three boxes ahead: the camera holds still.
+        leader().Node = leader().Node.List.Last.Previous.Previous.Previous;
+        play(0.1f);
+        Assert.Equal(after, map.transform.localPosition);
     }
 
     [Fact]
