@@ -547,13 +547,12 @@ public class BoxMap : MonoBehaviour
             {
                 deleteWay();
             }
+            collectingGem(new_object);
         }
 
         // Runs after a wrong move as well, so the followers still advance; the fallen leader has
         // already been removed by the coroutine's synchronous start.
         characterOrdering();
-
-        collectingGem(new_object);
 
         // The number of characters still on the path; 0 means the run is over.
         return characterlist.ToArray().Length;
@@ -587,10 +586,10 @@ public class BoxMap : MonoBehaviour
             {
                 deleteWay();
             }
+            collectingGem(new_object);
         }
 
         characterOrdering();
-        collectingGem(new_object);
         return characterlist.ToArray().Length;
     }
 

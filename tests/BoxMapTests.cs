@@ -222,6 +222,13 @@ public class BoxMapTests
         rightMove(map);
         Assert.Equal(1, map.GemCount);
         Assert.NotNull(gem_box.Gem);
+
+        // A wrong move onto a gem does not take it.
+        while (box(leader().Node.Next).Gem == null) rightMove(map);
+        gem_box = box(leader().Node.Next);
+        Assert.Equal(0, box(leader().Node).Type == gem_box.Type ? map.setTurn() : map.setForward());
+        Assert.Equal(1, map.GemCount);
+        Assert.True(gem_box.Gem.activeSelf);
     }
 
     [Fact]
