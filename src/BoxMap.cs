@@ -743,6 +743,11 @@ public class BoxMap : MonoBehaviour
             GameObject obj = this.boxlist.First.Value;
             Box box = obj.GetComponent<Box>();
             this.boxlist.RemoveFirst();
+            // A gem or trophy still on the box goes back to the pool with it.
+            if (box.Gem != null)
+            {
+                box.Gem.GetComponent<Gem>().deleteComplite();
+            }
             box.deleteComplete();
         }
         gem_count = 0;

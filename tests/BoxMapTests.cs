@@ -157,9 +157,10 @@ public class BoxMapTests
     [Fact]
     public void resetPoolsEverythingAndMakeWayReusesIt()
     {
-        BoxMap map = start();
+        BoxMap map = start(5);
         map.GemCount = 2;
         List<GameObject> boxes = leader().Node.List.ToList();
+        List<GameObject> gems = boxes.Select(b => b.GetComponent<Box>().Gem).Where(g => g != null).ToList();
         GameObject character = leader().gameObject;
         map.reset();
 
@@ -167,6 +168,7 @@ public class BoxMapTests
         Assert.Equal(0, map.GemCount);
         Assert.False(character.activeSelf);
         Assert.All(boxes, b => Assert.False(b.activeSelf));
+        Assert.All(gems, g => Assert.False(g.activeSelf));
 
         map.makeWay("Penguin");
         Assert.Same(character, leader().gameObject);
