@@ -32,9 +32,9 @@ public class Box : Basic {
         // A box only rides on the map until it falls, so it holds still.
         move_function = move_none;
 
-        Color tt = GetComponent<SpriteRenderer>().color;
-        tt.a = 1f;
-        GetComponent<SpriteRenderer>().color = tt;
+        Color color = GetComponent<SpriteRenderer>().color;
+        color.a = 1f;
+        GetComponent<SpriteRenderer>().color = color;
         GetComponent<SpriteRenderer>().sprite = msprit[mtype];
     }
 

@@ -51,7 +51,7 @@ public class BoxMap : MonoBehaviour
     {
         // Needs ObjectPool.current to exist already, so the pool must run its Awake before this
         // Start.
-        dictionary_object = ObjectPool.current.dictionary_objectis;
+        dictionary_object = ObjectPool.current.dictionary_objects;
     }
     Vector3 dest;
 
@@ -145,18 +145,13 @@ public class BoxMap : MonoBehaviour
 	public void makeWay(string character_name)
     {
         // The 15 starting boxes all use the 15 degree "normal" step with type 1, giving a straight
-        // opening run. The totals here are not read afterwards.
-        float tile_width_30 = box_width * Mathf.Cos(Mathf.Deg2Rad * 15);
-        float tile_height_30 = box_width * Mathf.Sin(Mathf.Deg2Rad * 15);
+        // opening run.
+        float tile_width_15 = box_width * Mathf.Cos(Mathf.Deg2Rad * 15);
+        float tile_height_15 = box_width * Mathf.Sin(Mathf.Deg2Rad * 15);
 
-        float total_width = 0;
-        float total_height = 0;
-
-        total_width += tile_width_30;
-        total_height += tile_height_30;
         for (int i=0; i<15; i++)
         {
-            makeBox(tile_width_30, tile_height_30, 1);
+            makeBox(tile_width_15, tile_height_15, 1);
         }
 
         // 25 calls to addWay add between 25 and 50 more boxes, since one branch can place two.
@@ -191,7 +186,7 @@ public class BoxMap : MonoBehaviour
 
     public void makeBox(float tile_width, float tile_height, int type)
     {
-        GameObject prefab = ObjectPool.current.dictionary_objectis["Box"];
+        GameObject prefab = ObjectPool.current.dictionary_objects["Box"];
 
         GameObject newbox = ObjectPool.current.GetObject(prefab);
         GameObject backbox = null;
@@ -267,18 +262,18 @@ public class BoxMap : MonoBehaviour
             return;
         }
 
-        GameObject name = null;
+        GameObject prefab = null;
         // Unknown character names fall back to the Penguin prefab.
-        if(ObjectPool.current.dictionary_objectis.ContainsKey(character_name) == true)
+        if(ObjectPool.current.dictionary_objects.ContainsKey(character_name) == true)
         {
-            name = ObjectPool.current.dictionary_objectis[character_name];
+            prefab = ObjectPool.current.dictionary_objects[character_name];
         }
         else
         {
-            name = ObjectPool.current.dictionary_objectis["Penguin"];
+            prefab = ObjectPool.current.dictionary_objects["Penguin"];
         }
 
-        GameObject newobject = ObjectPool.current.GetObject(name);
+        GameObject newobject = ObjectPool.current.GetObject(prefab);
         Character character = newobject.GetComponent<Character>();
         character.reset();
         characterlist.Add(newobject);
@@ -311,17 +306,17 @@ public class BoxMap : MonoBehaviour
         {
             return;
         }
-        GameObject name = null;
-        if (ObjectPool.current.dictionary_objectis.ContainsKey(gem_name) == true)
+        GameObject prefab = null;
+        if (ObjectPool.current.dictionary_objects.ContainsKey(gem_name) == true)
         {
-            name = ObjectPool.current.dictionary_objectis[gem_name];
+            prefab = ObjectPool.current.dictionary_objects[gem_name];
         }
         else
         {
-            name = ObjectPool.current.dictionary_objectis["Gem"];
+            prefab = ObjectPool.current.dictionary_objects["Gem"];
         }
 
-        GameObject newobject = ObjectPool.current.GetObject(name);
+        GameObject newobject = ObjectPool.current.GetObject(prefab);
         newobject.SetActive(true);
 
         Gem gem = newobject.GetComponent<Gem>();
@@ -349,17 +344,17 @@ public class BoxMap : MonoBehaviour
             return;
         }
 
-        GameObject name = null;
-        if (ObjectPool.current.dictionary_objectis.ContainsKey(gem_name) == true)
+        GameObject prefab = null;
+        if (ObjectPool.current.dictionary_objects.ContainsKey(gem_name) == true)
         {
-            name = ObjectPool.current.dictionary_objectis[gem_name];
+            prefab = ObjectPool.current.dictionary_objects[gem_name];
         }
         else
         {
-            name = ObjectPool.current.dictionary_objectis["Trophy"];
+            prefab = ObjectPool.current.dictionary_objects["Trophy"];
         }
 
-        GameObject newobject = ObjectPool.current.GetObject(name);
+        GameObject newobject = ObjectPool.current.GetObject(prefab);
         Gem gem = newobject.GetComponent<Gem>();
         gem.reset();
         Box box_script = box.GetComponent<Box>();
@@ -477,7 +472,7 @@ public class BoxMap : MonoBehaviour
         GameObject gem = box.Value.GetComponent<Box>().Gem;
         if (gem != null)
         {
-            gem.GetComponent<Gem>().deleteComplite();
+            gem.GetComponent<Gem>().deleteComplete();
             box.Value.GetComponent<Box>().Gem = null;
         }
         boxlist.RemoveFirst();
@@ -619,7 +614,7 @@ public class BoxMap : MonoBehaviour
         }
     }
 
-    IEnumerator moveFalse(GameObject character, bool foward)
+    IEnumerator moveFalse(GameObject character, bool forward)
     {
         //easy
         float tile_width_30 = box_width * Mathf.Cos(Mathf.Deg2Rad * 30) * 0.9f;
@@ -644,7 +639,7 @@ public class BoxMap : MonoBehaviour
 
         // The target is one step in the wrong direction from the current box, using the same step
         // sizes as addWay, so the character walks off the path before it falls.
-        if (foward)
+        if (forward)
         {
             if (box_script.Type == 0)
             {
@@ -735,7 +730,7 @@ public class BoxMap : MonoBehaviour
             GameObject character = characterlist[0] as GameObject;
             Character script = character.GetComponent<Character>();
 
-            script.deleteComplite();
+            script.deleteComplete();
             characterlist.Remove(character);
         }
         while (boxlist.Count > 0)
@@ -746,7 +741,7 @@ public class BoxMap : MonoBehaviour
             // A gem or trophy still on the box goes back to the pool with it.
             if (box.Gem != null)
             {
-                box.Gem.GetComponent<Gem>().deleteComplite();
+                box.Gem.GetComponent<Gem>().deleteComplete();
             }
             box.deleteComplete();
         }

@@ -45,14 +45,14 @@ public class Character : Basic {
         // Restores the pooled object's state: normal movement, scale 0.3, full opacity and no
         // node.
         move_function = move_dest;
-        Vector3 temp = new Vector3();
-        temp.x = 0.3f;
-        temp.y = 0.3f;
-        transform.localScale = temp;
+        Vector3 scale = new Vector3();
+        scale.x = 0.3f;
+        scale.y = 0.3f;
+        transform.localScale = scale;
 
-        Color tt = GetComponent<SpriteRenderer>().color;
-        tt.a = 1f;
-        GetComponent<SpriteRenderer>().color = tt;
+        Color color = GetComponent<SpriteRenderer>().color;
+        color.a = 1f;
+        GetComponent<SpriteRenderer>().color = color;
 
         mnode = null;
     }
@@ -95,10 +95,10 @@ public class Character : Basic {
         // Returns to the pool two seconds after the fall starts, which leaves time for the fall to
         // play.
         yield return new WaitForSeconds(2);
-        this.deleteComplite();
+        this.deleteComplete();
     }
 
-    public void deleteComplite()
+    public void deleteComplete()
     {
         // reset puts back the normal move function, so it must be replaced with move_none
         // afterwards, before pooling.

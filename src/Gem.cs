@@ -10,18 +10,18 @@ public class Gem : Basic {
     {
         move_function = move_none;
 
-        Color tt = GetComponent<SpriteRenderer>().color;
-        tt.a = 1f;
-        GetComponent<SpriteRenderer>().color = tt;
+        Color color = GetComponent<SpriteRenderer>().color;
+        color.a = 1f;
+        GetComponent<SpriteRenderer>().color = color;
     }
 
     public void eatGem()
     {
         // Taken by the leader: it leaves the path at once.
-        this.deleteComplite();
+        this.deleteComplete();
     }
 
-    public void deleteComplite()
+    public void deleteComplete()
     {
         ObjectPool.current.PoolObject(gameObject);
     }

@@ -12,7 +12,7 @@ public class ObjectPool : MonoBehaviour {
     /// Set in the scene: "Box", "Gem", "Trophy", "Penguin" and any other character.
     /// </summary>
     public GameObject[] prefabs;
-    public Dictionary<string, GameObject> dictionary_objectis;
+    public Dictionary<string, GameObject> dictionary_objects;
 
     // Pooled instances by prefab name; an instance is named after its prefab.
     Dictionary<string, List<GameObject>> pooled_objects;
@@ -20,11 +20,11 @@ public class ObjectPool : MonoBehaviour {
     void Awake()
     {
         current = this;
-        dictionary_objectis = new Dictionary<string, GameObject>();
+        dictionary_objects = new Dictionary<string, GameObject>();
         pooled_objects = new Dictionary<string, List<GameObject>>();
         foreach (GameObject prefab in prefabs)
         {
-            dictionary_objectis[prefab.name] = prefab;
+            dictionary_objects[prefab.name] = prefab;
             pooled_objects[prefab.name] = new List<GameObject>();
         }
     }
