@@ -61,7 +61,7 @@ public class BoxMap : MonoBehaviour
         {
             return;
         }
-        if(characterlist.ToArray().Length <= 0)
+        if(characterlist.Count <= 0)
         {
             return;
         }
@@ -85,7 +85,7 @@ public class BoxMap : MonoBehaviour
             return;
         }
 
-        GameObject next_box = node.Value as GameObject;
+        GameObject next_box = node.Value;
         Vector3 next_pos = next_box.transform.localPosition;
         dest.x = -next_pos.x;
         // The map moves opposite to the target box so that box ends up at the origin; the extra -3
@@ -381,7 +381,7 @@ public class BoxMap : MonoBehaviour
         {
             return;
         }
-        GameObject box = boxlist.Last.Value as GameObject;
+        GameObject box = boxlist.Last.Value;
         Box box_script = box.GetComponent<Box>();
 
         //easy
@@ -523,7 +523,7 @@ public class BoxMap : MonoBehaviour
 
         Box current_box = character_script.Node.Value.GetComponent<Box>();
 
-        GameObject new_object = character_script.Node.Next.Value as GameObject;
+        GameObject new_object = character_script.Node.Next.Value;
         Box new_box = new_object.GetComponent<Box>();
 
         // Moving forward is only correct when the next box has the same type; a change of type
@@ -550,7 +550,7 @@ public class BoxMap : MonoBehaviour
         characterOrdering();
 
         // The number of characters still on the path; 0 means the run is over.
-        return characterlist.ToArray().Length;
+        return characterlist.Count;
     }
 
     public int setTurn()
@@ -565,7 +565,7 @@ public class BoxMap : MonoBehaviour
 
         Box current_box = character_script.Node.Value.GetComponent<Box>();
 
-        GameObject new_object = character_script.Node.Next.Value as GameObject;
+        GameObject new_object = character_script.Node.Next.Value;
         Box new_box = new_object.GetComponent<Box>();
 
         // Mirror of setForward: a turn is only correct when the next box's type is different.
@@ -585,7 +585,7 @@ public class BoxMap : MonoBehaviour
         }
 
         characterOrdering();
-        return characterlist.ToArray().Length;
+        return characterlist.Count;
     }
 
     void characterOrdering()
@@ -598,7 +598,7 @@ public class BoxMap : MonoBehaviour
             LinkedListNode<GameObject> temp = character_script.Node.Next;
             character_script.Node = temp;
 
-            GameObject nextbox = temp.Value as GameObject;
+            GameObject nextbox = temp.Value;
             Vector3 nextbox_pos = nextbox.transform.localPosition;
             nextbox_pos.y += character.GetComponent<Renderer>().bounds.size.y / 3 * 2;
             character_script.Move(nextbox_pos);
@@ -711,7 +711,7 @@ public class BoxMap : MonoBehaviour
 
         LinkedListNode<GameObject> box = boxlist.First;
         for (int i = 0; i < 4; i++){
-            if ((box.Value).Equals(first_character.GetComponent<Character>().Node.Value))
+            if (box.Value.Equals(first_character.GetComponent<Character>().Node.Value))
             {
                 return true;
             }

@@ -81,9 +81,6 @@ public class Character : Basic {
     {
         this.audiosource.clip = down;
         this.audiosource.Play();
-        Vector3 temppos = transform.localPosition;
-        // temppos is not used after this; the fall motion comes from move_down_fadeout2.
-        temppos.y -= 2;
 
         gameObject.GetComponent<SpriteRenderer>().sortingOrder = sortordering;
         move_function = move_down_fadeout2;
