@@ -663,7 +663,6 @@ public class BoxMap : MonoBehaviour
                 new_pos.y -= tile_height_30;
                 character_script.Move(new_pos);
                 // A downward step draws in front of the path, so the order is left as it is.
-                character_sprite.sortingOrder = character_sprite.sortingOrder;
                 sortordering = character_sprite.sortingOrder;
             }
         }
